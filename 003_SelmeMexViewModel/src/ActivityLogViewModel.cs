@@ -137,7 +137,7 @@ public partial class ActivityLogViewModel : ViewModelBase
             // running has no fixed end, so it can't be edited.
             SelmeMex.Domain.Entities.UserActivity? entity = await context.UserActivity.FindAsync(row.Id).ConfigureAwait(true);
             if (entity is null) return "This entry no longer exists.";
-            if (entity.EndTs is null || entity.EventStatusType == EventStatusType.Running)
+            if (entity.EndTs is null || entity.EventStatusType == EventStatusType.InProgress)
             {
                 return "This session is still in progress — edit it after it ends.";
             }
@@ -198,7 +198,7 @@ public partial class ActivityLogViewModel : ViewModelBase
                 EmployeeId = _employeeId,
                 RefId = DateTimeOffset.Now.ToUnixTimeMilliseconds(),
                 EventType = eventType,
-                EventStatusType = EventStatusType.Closed,
+                EventStatusType = EventStatusType.Completed,
                 StartTs = startTs,
                 EndTs = endTs,
                 EventSeconds = (endTs - startTs).TotalSeconds,

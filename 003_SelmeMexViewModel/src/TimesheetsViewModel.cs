@@ -549,7 +549,7 @@ public partial class TimesheetsViewModel : ViewModelBase
             ErrorMessage = result.Status == TimesheetSaveStatus.Rejected
                 ? result.Message ?? "The server rejected this timesheet."
                 : null;
-            SyncStatusMessage = result.Status == TimesheetSaveStatus.QueuedOffline
+            SyncStatusMessage = result.Status == TimesheetSaveStatus.SavedOffline
                 ? "Saved on this device - it will sync automatically when the connection is back."
                 : null;
 
@@ -573,7 +573,7 @@ public partial class TimesheetsViewModel : ViewModelBase
             ShowToast("Timesheet saved successfully");
 
             var canClose = true;
-            if (result.Status == TimesheetSaveStatus.Saved)
+            if (result.Status == TimesheetSaveStatus.Synced)
             {
                 // The pending state returned with the save is used when present, saving a second
                 // request.

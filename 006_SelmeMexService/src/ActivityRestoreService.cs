@@ -198,7 +198,7 @@ public sealed class ActivityRestoreService(
             EmployeeId = employeeId,
             RefId = refId,
             EventType = eventType,
-            EventStatusType = EventStatusType.End,
+            EventStatusType = EventStatusType.Completed,
             StartTs = start,
             EndTs = end,
             EventSeconds = (end - start).TotalSeconds,

@@ -67,7 +67,7 @@ public sealed class TimesheetSyncService
     {
         // An empty batch returns Ok without taking the gate or contacting the server.
         if (changes.Count is 0)
-            return new TimesheetSaveResult(TimesheetSaveStatus.Ok);
+            return new TimesheetSaveResult(TimesheetSaveStatus.Synced);
 
         await _gate.WaitAsync(ct);
         try
@@ -120,7 +120,7 @@ public sealed class TimesheetSyncService
             // the push fails.
             await context.SaveChangesAsync(ct);
 
-            var result = new TimesheetSaveResult(TimesheetSaveStatus.Ok);
+            var result = new TimesheetSaveResult(TimesheetSaveStatus.Synced);
 
             foreach (var group in pushed.GroupBy(e => e.EntryDate))
             {
@@ -131,7 +131,7 @@ public sealed class TimesheetSyncService
                 // so the worst date's outcome wins.
                 if (r.Status > result.Status)
                     result = r;
-                else if (result.Status == TimesheetSaveStatus.Ok && r.Pending is not null)
+                else if (result.Status == TimesheetSaveStatus.Synced && r.Pending is not null)
                     result = result with { Pending = r.Pending };
             }
 
@@ -212,7 +212,7 @@ public sealed class TimesheetSyncService
 
                 // Only Unreachable stops the pass. A Rejected date has its rows marked with
                 // SyncError, so moving on to the next date is harmless.
-                if (r.Status == TimesheetSaveStatus.Unreachable)
+                if (r.Status == TimesheetSaveStatus.SavedOffline)
                     return;
 
                 // A date reached here was pushed and not Unreachable. On Ok it was already pulled
@@ -301,7 +301,7 @@ public sealed class TimesheetSyncService
             // Unreachable / timeout / transport: leave rows pending so the next sync tick retries.
             _logger.LogWarning(ex, "Timesheet push for {Date} deferred — server unreachable or request failed", date);
 
-            return new TimesheetSaveResult(TimesheetSaveStatus.Unreachable);
+            return new TimesheetSaveResult(TimesheetSaveStatus.SavedOffline);
         }
 
         // Stamped before the pull-back so Reconcile treats these rows as synced and updates them
@@ -347,7 +347,7 @@ public sealed class TimesheetSyncService
 
         _logger.LogInformation("Synced {Count} timesheet row(s) for {Date}", rows.Count, date);
 
-        return new TimesheetSaveResult(TimesheetSaveStatus.Ok, null, pending);
+        return new TimesheetSaveResult(TimesheetSaveStatus.Synced, null, pending);
     }
 
     // Stamp server ids onto pushed rows that the server just inserted, matching by content. Server ids

@@ -15,6 +15,9 @@ public enum AgentModeType : short
 
     [Description("Silent")]
     Silent = 2,
+
+    [Description("Auto")]
+    Auto = 3,
 }
 
 /// <summary>
@@ -43,6 +46,7 @@ public enum ApprovalStatusType
     Unknown = 0,
     Pending = 1,
     Approved = 2,
+    Submitted = 3,
 }
 
 /// <summary>
@@ -55,6 +59,12 @@ public enum EventStatusType : short
 
     [Description("Disabled")]
     Disabled = 2,
+
+    [Description("In Progress")]
+    InProgress = 3,
+
+    [Description("Completed")]
+    Completed = 4,
 }
 
 public enum EventType : short
@@ -76,6 +86,15 @@ public enum EventType : short
 
     [Description("Away")]
     Away = 5,
+
+    [Description("User Activity")]
+    UserActivity = 6,
+
+    [Description("App Switch")]
+    AppSwitch = 7,
+
+    [Description("Application")]
+    Application = 8,
 }
 
 public enum IdleType : short
@@ -103,6 +122,12 @@ public enum InfoType : short
 
     [Description("Important")]
     Important = 2,
+
+    [Description("Alert")]
+    Alert = 3,
+
+    [Description("Information")]
+    Information = 4,
 }
 
 /// <summary>
@@ -115,6 +140,8 @@ public enum LoginType
     Direct = 1,
 
     Microsoft = 2,
+
+    LOCAL = 3,
 }
 
 /// <summary>
@@ -172,6 +199,18 @@ public enum StatusType : short
 
     [Description("Deleted")]
     Deleted = 3,
+
+    [Description("Active")]
+    Active = 4,
+
+    [Description("Edited")]
+    Edited = 5,
+
+    [Description("Pushed")]
+    Pushed = 6,
+
+    [Description("Synced")]
+    Synced = 7,
 }
 
 public enum SuspiciousType : short
@@ -220,4 +259,7 @@ public enum ThemePreference : short
 
     [Description("System")]
     System = 2,
+
+    [Description("Default")]
+    Default = 3,
 }

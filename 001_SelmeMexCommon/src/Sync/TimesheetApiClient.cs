@@ -12,7 +12,7 @@ namespace SelmeMex.Common.Sync
     /// <summary>
     /// Calls the sync API to read and save timesheets.
     /// </summary>
-    public sealed class TimesheetApiClient
+    public sealed class TimesheetApiClient : SelmeMex.Contracts.ITimesheetClient
     {
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web);
         private readonly HttpClient _http;
