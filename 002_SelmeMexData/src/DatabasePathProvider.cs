@@ -227,7 +227,7 @@ public static class DatabasePathProvider
     static string GetPerUserDataDirectory()
     {
         var dir = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
             "SelmeMex");
         Directory.CreateDirectory(dir);
         return dir;

@@ -14,7 +14,7 @@ namespace SelmeMex.Data.Extensions
     /// <param name="entity">The entity.</param>
     /// <param name="currentUserId">The current user identifier.</param>
     /// <param name="statusType">The status type.</param>
-    public static void PopulateMetaData(this BaseEntity entity, string currentUserId, StatusType statusType = StatusType.Active)
+    public static void PopulateMetaData(this BaseEntity entity, string currentUserId = "System", StatusType statusType = StatusType.Active)
     {
       // Id above zero is taken to mean the row was already saved, so only the last-change stamp
       // moves and creation data and status stay untouched.
