@@ -43,6 +43,14 @@ public partial class ActivityEditDialogViewModel : ViewModelBase
         "Away"
     };
 
+    /// <summary>
+    /// Reasons allowed for the chosen type; the page fills it through LoadReasonOptionsAsync.
+    /// </summary>
+    public ObservableCollection<IdLookupItem> ReasonOptions { get; } = new();
+
+    [ObservableProperty]
+    public partial IdLookupItem? SelectedReason { get; set; }
+
     public event Action? Confirmed;
 
     public event Action? Cancelled;
@@ -63,6 +71,12 @@ public partial class ActivityEditDialogViewModel : ViewModelBase
         if (EndTime.Value <= StartTime.Value)
         {
             ValidationError = "End time must be after start time.";
+            return;
+        }
+
+        if (SelectedReason is null)
+        {
+            ValidationError = "Reason is required.";
             return;
         }
 

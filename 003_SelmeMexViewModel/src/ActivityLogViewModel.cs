@@ -117,6 +117,29 @@ public partial class ActivityLogViewModel : ViewModelBase
     }
 
     /// <summary>
+    /// Reasons for the dialog's dropdown: Working reasons for an Active entry, Not Working
+    /// reasons otherwise; reasons marked Both appear in either list.
+    /// </summary>
+    public async Task<List<IdLookupItem>> LoadReasonOptionsAsync(bool isActive)
+    {
+        IdleType idleType = isActive ? IdleType.Working : IdleType.NotWorking;
+        DatabaseContext context = await _dbFactory.CreateDbContextAsync().ConfigureAwait(true);
+        try
+        {
+            return await context.Reason
+                .Where(r => r.IdleType == idleType || r.IdleType == IdleType.Both)
+                .OrderBy(r => r.Name)
+                .Select(r => new IdLookupItem(r.Id, r.Name))
+                .ToListAsync()
+                .ConfigureAwait(true);
+        }
+        finally
+        {
+            await context.DisposeAsync().ConfigureAwait(true);
+        }
+    }
+
+    /// <summary>
     /// Validates an edit and, if ok, saves it through Pending → approval.
     /// Returns null on success; otherwise a message for the dialog.
     /// </summary>

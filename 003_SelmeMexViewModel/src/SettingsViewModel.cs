@@ -80,4 +80,10 @@ public partial class SettingsViewModel : ViewModelBase
 
     [RelayCommand]
     private void TestTimesheetPage() => _popupTestService.TriggerTimesheetPage();
+
+    [RelayCommand]
+    private void TestBatteryReminder() => _popupTestService.TriggerBatteryReminder();
+
+    [RelayCommand]
+    private void TestClockReminder() => _popupTestService.TriggerClockReminder();
 }

@@ -6,6 +6,7 @@ using SelmeMex.Data;
 using SelmeMex.Data.Extensions;
 
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 
 /// <summary>
 /// Hands out the cached Product-API access token, refreshing it against the

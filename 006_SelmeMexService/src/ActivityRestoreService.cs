@@ -2,11 +2,13 @@ namespace SelmeMex.Service;
 
 using SelmeMex.Common.Enums;
 using SelmeMex.Common.Sync;
+using SelmeMex.Contracts;
 using SelmeMex.Data;
 using SelmeMex.Data.Extensions;
 using SelmeMex.Domain.Entities;
 
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 
 /// <summary>
 /// Restores today's time-tracking and app-usage segments from the server when

@@ -57,7 +57,7 @@ public sealed class TimesheetSyncService
     /// A change with <c>LocalId == 0</c> inserts a fresh entry; any other change updates the local row
     /// with that id (and is skipped when that row no longer exists).
     ///
-    /// The result carries the worst status seen across the pushed dates; while every date is Ok it
+    /// The result carries the worst status seen across the pushed dates; while every date is Synced it
     /// carries the pending info the server last reported.
     /// </summary>
     public async Task<TimesheetSaveResult> SaveAsync(
@@ -65,7 +65,7 @@ public sealed class TimesheetSyncService
         IReadOnlyList<TimesheetChange> changes,
         CancellationToken ct = default)
     {
-        // An empty batch returns Ok without taking the gate or contacting the server.
+        // An empty batch returns Synced without taking the gate or contacting the server.
         if (changes.Count is 0)
             return new TimesheetSaveResult(TimesheetSaveStatus.Synced);
 
