@@ -27,6 +27,12 @@ public partial class ActivityEditDialogViewModel : ViewModelBase
     public partial string? ValidationError { get; set; }
 
     [ObservableProperty]
+    public partial string? ReasonError { get; set; }
+
+    [ObservableProperty]
+    public partial string? RemarksError { get; set; }
+
+    [ObservableProperty]
     public partial bool IsEventTypeSelectable { get; set; }
 
     [ObservableProperty]
@@ -60,6 +66,7 @@ public partial class ActivityEditDialogViewModel : ViewModelBase
     {
         // Checks run in this order and stop at the first failure, so only one message shows at a
         // time.
+        ValidationError = ReasonError = RemarksError = null;
         if (!StartTime.HasValue || !EndTime.HasValue)
         {
             ValidationError = "Start and end time are required.";
@@ -76,18 +83,16 @@ public partial class ActivityEditDialogViewModel : ViewModelBase
 
         if (SelectedReason is null)
         {
-            ValidationError = "Reason is required.";
+            ReasonError = "Reason is required.";
             return;
         }
 
         if (string.IsNullOrWhiteSpace(Remarks))
         {
-            ValidationError = "Remarks are required.";
+            RemarksError = "Remarks are required.";
             return;
         }
 
-        // Cleared only when every check passes, right before Confirmed is raised.
-        ValidationError = null;
         Confirmed?.Invoke();
     }
 

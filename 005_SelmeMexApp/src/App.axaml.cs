@@ -61,7 +61,7 @@ namespace SelmeMex.App
             // This runs independently of StartupAsync, so confirmation does not wait for login or
             // sync.
             await Task.Delay(TimeSpan.FromSeconds(20));
-            UpdateGuard.ConfirmHealthy(AppVersion.Current);
+            SelmeMex.Updates.UpdateGuard.ConfirmHealthy(SelmeMex.Updates.AppVersion.Current);
         }
 
         private async Task StartupAsync()
@@ -220,7 +220,7 @@ namespace SelmeMex.App
             // Set only after StartAsync completes; if it throws, the flag stays false and a later
             // call tries again.
             IsHostStarted = true;
-            AppUpdater.StartDailyChecks(LogManager.GetLogger("AppUpdater"), () => Host);
+            SelmeMex.Updates.AppUpdater.StartDailyChecks(LogManager.GetLogger("AppUpdater"), () => Host!.StopAsync());
         }
 
         private void OnOpenDashboardClicked(object? sender, EventArgs e)

@@ -97,9 +97,20 @@ internal static class Program
             return;
         }
 
+        // Configured once, before any update call. The update guard keeps its state in the data
+        // folder that survives updates.
+        SelmeMex.Updates.AppUpdater.Configure(new SelmeMex.Updates.UpdateSettings(
+            ApplicationConstant.UpdateFeedUrl,
+            DatabasePathProvider.GetUpdateSurvivingAppDataDirectory(),
+            ""));
+
+        // A previous update that never started up properly is rolled back first.
+        SelmeMex.Updates.AppUpdater.RevertFailedUpdateAsync(crashLogger)
+            .GetAwaiter().GetResult();
+
         // Before the host is built: an available update is applied here and the app
         // restarts into it, while nothing else holds the old files.
-        AppUpdater.CheckAtLaunchAsync(crashLogger)
+        SelmeMex.Updates.AppUpdater.CheckAtLaunchAsync(crashLogger)
             .GetAwaiter().GetResult();
 
         // The base directory is used when the process path is unavailable.

@@ -86,7 +86,7 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
         _platformService = platformService;
         _notifyHubClient = notifyHubClient;
         _timesheetSyncService = timesheetSyncService;
-        _versionInfo = AppVersion.Current;
+        _versionInfo = SelmeMex.Updates.AppVersion.Current;
 
         // Hub events are wired once for the lifetime of this object. Each handler posts to the UI
         // thread itself.
@@ -153,7 +153,7 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
             {
                 _isLoggedIn = true;
                 _isAdminMode = false;
-                // The settings page was built with showAdminAccess tied to admin mode, so it is
+                // The settings page was built with showAdminSignIn tied to admin mode, so it is
                 // dropped here and rebuilt for the employee.
                 _settingsVm = null;
                 _settingsPage = null;
@@ -360,7 +360,7 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
             var win = EnsureMainWindowShown();
             if (_settingsPage == null)
             {
-                _settingsVm = new SettingsViewModel(this, this, showAdminAccess: !_isAdminMode);
+                _settingsVm = new SettingsViewModel(this, this, showAdminSignIn: !_isAdminMode);
                 _settingsPage = new SettingsPage { DataContext = _settingsVm };
                 _ = LoadTestPopupAccessAsync(_settingsVm);
             }

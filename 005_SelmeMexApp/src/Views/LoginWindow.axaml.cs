@@ -2,7 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
-using SelmeMex.App.ViewModels;
+using SelmeMex.ViewModel;
 
 namespace SelmeMex.App.Views;
 

@@ -10,7 +10,7 @@ namespace SelmeMex.App.Views;
 /// <summary>
 /// <see cref="Window"/> for a reminder task popup
 /// </summary>
-public class ReminderPopup : Window
+public partial class ReminderPopup : Window
 {
     /// <summary>
     /// Matches the Width and Height set in the XAML, so text-only popups open at their final size.
@@ -56,14 +56,6 @@ public class ReminderPopup : Window
         if (e.GetCurrentPoint(this).Properties.IsLeftButtonPressed)
         {
             BeginMoveDrag(e);
-        }
-    }
-
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
         }
     }
 }

@@ -140,7 +140,7 @@ public partial class WebViewWindow : Window
     /// Reveals the window — unminimized, raised, centred on the active screen —
     /// once the first page has loaded (or after <see cref="RevealTimeout"/> if it never finishes).
     /// </summary>
-    public void ShowWhenLoaded(Action onRevealed)
+    public void ShowWhenLoaded(Action? onRevealed = null)
     {
         _onRevealed = onRevealed;
         PlaceOnActiveScreen();

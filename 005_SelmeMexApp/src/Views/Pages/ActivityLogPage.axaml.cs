@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
-using SelmeMex.App.Views.Dialogs;
+using SelmeMex.App.Views;
 using SelmeMex.ViewModel;
 
 namespace SelmeMex.App.Views.Pages;
