@@ -169,7 +169,11 @@ public static class AppUpdater
             var locator = VelopackLocator.Current;
             // Not running from a Velopack install (for example a development build), so there is
             // nothing to update.
-            if (!mgr.IsInstalled || locator is null) return true;
+            if (!mgr.IsInstalled || locator is null)
+            {
+                logger.Info("Not running from an installed package - no update applied");
+                return true;
+            }
             var currentVersion = mgr.CurrentVersion.ToString();
             var update = await mgr.CheckForUpdatesAsync();
             if (update is null) return true; // no release available
