@@ -216,7 +216,7 @@ namespace SelmeMex.ViewModel
         /// </summary>
         private static string DescribeStatus(ApprovalStatusType status) => status switch
         {
-            ApprovalStatusType.Submitted => "Submitted - waiting for approval from your administrator.",
+            ApprovalStatusType.Pending => "Submitted - waiting for approval from your administrator.",
             ApprovalStatusType.Approved => "Approved - restart the app to start tracking.",
             _ => "Not yet submitted.",
         };

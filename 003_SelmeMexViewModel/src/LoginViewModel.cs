@@ -70,11 +70,11 @@ public partial class LoginViewModel : ViewModelBase
             {
                 login = await _authApiClient.LoginAsync(new LoginRequest
                 {
-                    // Allows login by email or employee number. LOCAL is the standard login type.
+                    // Allows login by email or employee number. Direct is the standard login type.
                     Username = EmployeeNumberOrEmail.Trim(),
                     Password = RsaPasswordEncryptor.EncryptAndEncode(Password),
                     TimeZone = GetIanaTimeZoneId(),
-                    LoginType = LoginType.LOCAL,
+                    LoginType = LoginType.Direct,
                     Idtoken = string.Empty,
                 });
             }

@@ -25,7 +25,7 @@ public partial class ReminderPopupViewModel : ViewModelBase
         DisplayText = title ?? statusType switch
         {
             InfoType.Reminder => "Reminder",
-            InfoType.Information => "Information",
+            InfoType.Important => "Information",
             _ => "Unknown"
         };
 

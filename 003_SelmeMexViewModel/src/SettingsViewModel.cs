@@ -70,7 +70,7 @@ public partial class SettingsViewModel : ViewModelBase
     private void TestLunchReminderWithImage() => _popupTestService.TriggerLunchReminderWithImage();
 
     [RelayCommand]
-    private void TestImportantInfo() => _popupTestService.TriggerReminder(InfoType.Information, "This is a sample important announcement from the server.");
+    private void TestImportantInfo() => _popupTestService.TriggerReminder(InfoType.Important, "This is a sample important announcement from the server.");
 
     [RelayCommand]
     private void TestIdlePopup() => _popupTestService.TriggerIdlePopup();

@@ -91,7 +91,7 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
         // Hub events are wired once for the lifetime of this object. Each handler posts to the UI
         // thread itself.
         _notifyHubClient.ReminderReceived += (message, imageBytes) =>
-            ShowReminder(message, InfoType.Alert, imageBytes: imageBytes);
+            ShowReminder(message, InfoType.Reminder, imageBytes: imageBytes);
         _notifyHubClient.TimeSheetRequested += ShowTimesheetLock;
         _notifyHubClient.OpenUrlRequested += ShowWebViewFromPush;
     }
@@ -594,14 +594,14 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
         var image = LoadBundledAssetBytes("timesheet.png");
         ShowReminder(
             "Sample notification with an attachment (as a Signalr push carrying ImageBase64 would look).",
-            InfoType.Alert,
+            InfoType.Reminder,
             imageBytes: image);
     }
 
     void IPopupTestService.TriggerLunchReminderWithImage()
     {
         var image = LoadBundledAssetBytes("lunch_time.png");
-        ShowReminder("Time for lunch! Step away and take a break.", InfoType.Alert, imageBytes: image, title: "Lunch Time");
+        ShowReminder("Time for lunch! Step away and take a break.", InfoType.Reminder, imageBytes: image, title: "Lunch Time");
     }
 
     /// <summary>

@@ -46,7 +46,6 @@ public enum ApprovalStatusType
     Unknown = 0,
     Pending = 1,
     Approved = 2,
-    Submitted = 3,
 }
 
 /// <summary>
@@ -122,12 +121,6 @@ public enum InfoType : short
 
     [Description("Important")]
     Important = 2,
-
-    [Description("Alert")]
-    Alert = 3,
-
-    [Description("Information")]
-    Information = 4,
 }
 
 /// <summary>
@@ -140,8 +133,6 @@ public enum LoginType
     Direct = 1,
 
     Microsoft = 2,
-
-    LOCAL = 3,
 }
 
 /// <summary>
