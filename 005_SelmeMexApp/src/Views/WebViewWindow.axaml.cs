@@ -99,7 +99,9 @@ public partial class WebViewWindow : Window
         };
         // The back and forward buttons start disabled in XAML. They are refreshed whenever a
         // navigation starts or completes.
-        WebView.NavigationStarted += (_, _) => UpdateNavigationState();
+        // Posted: on Linux NavigationStarted is raised while the web view's thread waits for it to
+        // return, and reading CanGoBack there would wait on that same thread.
+        WebView.NavigationStarted += (_, _) => Dispatcher.UIThread.Post(UpdateNavigationState);
         WebView.NavigationCompleted += (_, _) =>
         {
             UpdateNavigationState();
