@@ -1,0 +1,85 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.EntityFrameworkCore;
+using SelmeMex.Common.Auth;
+using SelmeMex.Common.DeviceProvisioning;
+using SelmeMex.Common.Enums;
+using SelmeMex.Data.Bootstrap;
+using SelmeMex.Helper.Platform;
+using SelmeMex.ViewModel;
+
+namespace SelmeMex.Tests;
+
+/// <summary>Admin sign-in and device provisioning through their view models, against the stand-in.</summary>
+public sealed class SignInAndProvisioningTests(StandInServer server) : IClassFixture<StandInServer>
+{
+    [Fact]
+    public async Task AdminSignIn_RefusesEmptyFields_WrongUsersAndNonAdmins_AndLetsAnAdminIn()
+    {
+        var vm = new LoginViewModel(new AuthApiClient(server.BaseUrl), new DeviceProvisioningApiClient(server.BaseUrl));
+        var signedIn = 0;
+        vm.AdminSignedIn += () => signedIn++;
+
+        async Task<string?> SignIn(string user, string password)
+        {
+            (vm.EmployeeNumberOrEmail, vm.Password) = (user, password);
+            await vm.AdminLoginCommand.ExecuteAsync(null);
+            Assert.False(vm.IsBusy);
+            return vm.ErrorMessage;
+        }
+
+        Assert.Equal("Enter your username and password.", await SignIn("A001", " "));
+        Assert.Equal("Invalid employee number/email or password.", await SignIn("Z999", "secret"));
+        Assert.Equal("Only a Super Admin or IT Admin can configure this device.", await SignIn("0011", "secret"));
+        Assert.Equal(0, signedIn);
+
+        Assert.Null(await SignIn(" a001 ", "secret"));
+        Assert.Equal(1, signedIn);
+    }
+
+    [Fact]
+    public async Task Provisioning_SubmitsThisDevice_AndItsApprovalImportsTheEmployeesProfile()
+    {
+        using var db = new TestDatabase();
+        var vm = new ConfigViewModel(db.Factory, new DeviceProvisioningApiClient(server.BaseUrl), PlatformServiceFactory.Create());
+        var approved = new List<long>();
+        // What App.OnProvisioningApprovedAsync does with the approval before it starts the host.
+        vm.ProvisioningApproved += async employeeId =>
+        {
+            approved.Add(employeeId);
+            await using var context = db.Open();
+            if (!await BootstrapService.HasProfileAsync(context)) await BootstrapService.ImportAsync(context, employeeId);
+        };
+
+        vm.EmpCode = "0011";
+        await vm.SubmitCommand.ExecuteAsync(null);
+
+        Assert.Null(vm.ErrorMessage);
+        Assert.StartsWith("Submitted", vm.StatusMessage);
+        Assert.Empty(approved);
+
+        // The admin portal approves the request under this device's MAC.
+        using var http = server.Http();
+        var device = Assert.Single((await http.GetFromJsonAsync<JsonElement>("api/stub/deviceinfo")).EnumerateArray());
+        Assert.Equal(33, device.GetProperty("employeeId").GetInt64());
+        var mac = device.GetProperty("macs")[0].GetString();
+        (await http.PostAsync($"api/stub/deviceinfo/{mac}/approve", null)).EnsureSuccessStatusCode();
+
+        await vm.CheckStatusCommand.ExecuteAsync(null);
+
+        Assert.Null(vm.ErrorMessage);
+        Assert.StartsWith("Approved", vm.StatusMessage);
+        Assert.Equal([33L], approved);
+        await using var after = db.Open();
+        var record = await after.DeviceProvisioning.SingleAsync();
+        Assert.Equal(("0011", 33L, ApprovalStatusType.Approved), (record.EmpCode, record.EmployeeId, record.ApprovalStatusType));
+        Assert.Equal(33, (await after.UserInfo.SingleAsync()).EmployeeId);
+        Assert.Equal(33, (await after.UserConfig.SingleAsync()).EmployeeId);
+
+        // A restarted config page shows the stored approval.
+        var reopened = new ConfigViewModel(db.Factory, new DeviceProvisioningApiClient(server.BaseUrl), PlatformServiceFactory.Create());
+        await reopened.InitializeAsync();
+        Assert.Equal(("0011", true), (reopened.EmpCode, reopened.HasSubmission));
+        Assert.StartsWith("Approved", reopened.StatusMessage);
+    }
+}
