@@ -21,10 +21,15 @@ public static class TestAppBuilder
 
     public static AppBuilder BuildAvaloniaApp()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("selmemex-ui-").FullName);
+        var dataHome = Directory.CreateTempSubdirectory("selmemex-ui-").FullName;
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
         Environment.SetEnvironmentVariable("Api__BaseUrl", Server.BaseUrl);
         Environment.SetEnvironmentVariable("Api__SchedulerUrl", Server.HubUrl);
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => Server.Dispose();
+        AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+        {
+            Server.Dispose();
+            try { Directory.Delete(dataHome, true); } catch (IOException) { }
+        };
 
         var host = AppHost.Build();
         using (var db = host.Services.GetRequiredService<IDbContextFactory<DatabaseContext>>().CreateDbContext())
