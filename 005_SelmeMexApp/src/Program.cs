@@ -68,6 +68,7 @@ internal static class Program
         AppDomain.CurrentDomain.UnhandledException += (_, e) =>
         {
             crashLogger.Fatal(e.ExceptionObject as Exception, "Unhandled exception (IsTerminating={0})", e.IsTerminating);
+            SelmeMex.Updates.UpdateGuard.RecordCrash(SelmeMex.Updates.AppVersion.Current);
             LogManager.Shutdown();
             Environment.Exit(1);
         };

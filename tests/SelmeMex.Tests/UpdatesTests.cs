@@ -27,6 +27,19 @@ public sealed class UpdatesTests : IDisposable
     }
 
     [Fact]
+    public void ConfirmedUpdate_ThatKeepsCrashing_IsRevertedToThePreviousVersion()
+    {
+        UpdateGuard.RecordPendingUpdate("1.0.0", "1.1.0");
+        UpdateGuard.ConfirmHealthy("1.1.0");
+        UpdateGuard.RecordCrash("1.1.0");
+        UpdateGuard.RecordCrash("1.1.0");
+        Assert.False(UpdateGuard.TryGetRevertTarget("1.1.0", out _)); // two crashes are tolerated
+        UpdateGuard.RecordCrash("1.1.0");
+        Assert.True(UpdateGuard.TryGetRevertTarget("1.1.0", out var previous));
+        Assert.Equal("1.0.0", previous);
+    }
+
+    [Fact]
     public void BlockedVersion_IsReportedBlocked()
     {
         UpdateGuard.BlockVersion("1.3.0");
