@@ -82,4 +82,39 @@ public sealed class SignInAndProvisioningTests(StandInServer server) : IClassFix
         Assert.Equal(("0011", true), (reopened.EmpCode, reopened.HasSubmission));
         Assert.StartsWith("Approved", reopened.StatusMessage);
     }
+
+    [Fact]
+    public async Task CheckStatus_WhenTheServerAnswersWithAnError_KeepsTheStoredSubmission()
+    {
+        using var db = new TestDatabase();
+        await using (var context = db.Open())
+        {
+            context.DeviceProvisioning.Add(new() { EmpCode = "0011", EmployeeId = 33, ApprovalStatusType = ApprovalStatusType.Pending });
+            await context.SaveChangesAsync();
+        }
+
+        // A server that answers the status lookup with 500 and a JSON error body.
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        var baseUrl = $"http://127.0.0.1:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
+        port.Stop();
+        using var failing = new System.Net.HttpListener();
+        failing.Prefixes.Add(baseUrl);
+        failing.Start();
+        _ = Task.Run(async () =>
+        {
+            var request = await failing.GetContextAsync();
+            request.Response.StatusCode = 500;
+            await request.Response.OutputStream.WriteAsync("""{"title":"Internal Server Error","status":500}"""u8.ToArray());
+            request.Response.Close();
+        });
+
+        var vm = new ConfigViewModel(db.Factory, new DeviceProvisioningApiClient(baseUrl), PlatformServiceFactory.Create()) { EmpCode = "0011" };
+        await vm.CheckStatusCommand.ExecuteAsync(null);
+
+        Assert.StartsWith("The server returned an unexpected response (HTTP 500)", vm.ErrorMessage);
+        await using var after = db.Open();
+        var record = await after.DeviceProvisioning.SingleAsync();
+        Assert.Equal((33L, ApprovalStatusType.Pending), (record.EmployeeId, record.ApprovalStatusType));
+    }
 }

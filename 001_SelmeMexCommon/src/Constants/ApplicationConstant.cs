@@ -15,10 +15,10 @@ public static class ApplicationConstant
     public static long EmpId = 0;
 
     /// <summary>
-    /// hh is the 12-hour clock. Unlike the others, DateTimeWithMonthFormat has no AM/PM designator.
+    /// hh is the 12-hour clock, so every format with a time carries the AM/PM designator.
     /// </summary>
     public const string DateTimeFormat = "dd/MM/yyyy hh:mm tt"; // whole date time 
-    public const string DateTimeWithMonthFormat = "dd MMM yyyy hh:mm"; // whole date time with month
+    public const string DateTimeWithMonthFormat = "dd MMM yyyy hh:mm tt"; // whole date time with month
     public const string DateFormat = "dd/MM/yyyy"; // only date
     public const string TimeFormat = "hh:mm tt"; // only time
 
@@ -29,11 +29,11 @@ public static class ApplicationConstant
         {
             // The feed is chosen by the running OS, and any other platform gets an empty string.
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                return $"http://tt-update.example/win-x64";
+                return $"https://tt-update.example/win-x64";
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
-                return $"http://tt-update.example/linux-x64";
+                return $"https://tt-update.example/linux-x64";
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-                return $"http://tt-update.example/osx-x64";
+                return $"https://tt-update.example/osx-x64";
             else
                 return string.Empty;
         }

@@ -57,13 +57,18 @@ public sealed class DeviceProvisioningApiClient
         // The MAC is escaped so that its colons go into the path segment as data.
         using var response = await _http.GetAsync($"api/deviceinfo/{Uri.EscapeDataString(macId)}", cancellationToken);
 
-        // The status code is not checked here. An empty body yields null, and a body that is not
-        // JSON becomes an exception below.
+        // An empty body yields null. A failure status with a body, such as a JSON error, and a
+        // body that is not JSON become an exception below.
         var raw = await response.Content.ReadAsStringAsync(cancellationToken);
         if (string.IsNullOrWhiteSpace(raw))
         {
             // An empty/204 body instead of JSON means there is no status to report.
             return null;
+        }
+
+        if (!response.IsSuccessStatusCode)
+        {
+            throw new DeviceProvisioningApiException(DescribeUnexpectedResponse(response.StatusCode, raw));
         }
 
         try
