@@ -109,12 +109,17 @@ public static class DatabasePathProvider
                         File.Delete(toFile + sidecar);
                 }
 
-                foreach (var suffix in new[] { string.Empty, "-wal", "-shm" })
+                // Copied with the database last, so the target database exists only once its
+                // side files are there; the originals go only after the whole set is copied.
+                foreach (var suffix in new[] { "-wal", "-shm", string.Empty })
                 {
                     var from = fromFile + suffix;
                     if (File.Exists(from))
-                        File.Move(from, toFile + suffix);
+                        File.Copy(from, toFile + suffix);
                 }
+
+                foreach (var suffix in new[] { string.Empty, "-wal", "-shm" })
+                    File.Delete(fromFile + suffix);
             }
         }
         catch
@@ -271,11 +276,16 @@ public static class DatabasePathProvider
             try
             {
                 Directory.CreateDirectory(persistentDir);
-                foreach (var suffix in new[] { string.Empty, "-shm", "-wal" })
+                // The database goes last, so it exists at the target only once its side files are
+                // there. Side files left at the target by an earlier failed copy are replaced, or
+                // removed where this location has none.
+                foreach (var suffix in new[] { "-shm", "-wal", string.Empty })
                 {
                     var source = legacyPath + suffix;
                     if (File.Exists(source))
-                        File.Copy(source, persistentPath + suffix, overwrite: false);
+                        File.Copy(source, persistentPath + suffix, overwrite: suffix.Length > 0);
+                    else
+                        File.Delete(persistentPath + suffix);
                 }
 
                 // The first location whose copy finishes wins; later locations are not read.

@@ -1,4 +1,6 @@
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using SelmeMex.Common.Enums;
 using SelmeMex.Data;
 using SelmeMex.Data.Bootstrap;
@@ -48,6 +50,90 @@ public sealed class DatabaseTests
             var idle = await context.UserActivity.SingleAsync(a => a.EventType == EventType.Idle);
             Assert.Equal(EventStatusType.InProgress, idle.EventStatusType);
             Assert.Null(idle.EndTs);
+        }
+    }
+
+    [Fact]
+    public async Task Upgrade_GivesUsersAndMastersTheirServerIds_WithoutReusingAnotherRowsId()
+    {
+        var dir = Directory.CreateTempSubdirectory("selmemex-upgrade-").FullName;
+        try
+        {
+            await using var context = new DatabaseContext(new DbContextOptionsBuilder<DatabaseContext>()
+                .UseSqlite($"Data Source={Path.Combine(dir, "old.db")};Pooling=False").Options);
+            var migrator = context.GetService<IMigrator>();
+
+            // Each row gets 0 in every required column except those given.
+            async Task Insert(string table, string columns, string values)
+            {
+                var required = await context.Database.SqlQueryRaw<string>(
+                    "SELECT name AS Value FROM pragma_table_info({0}) WHERE \"notnull\" = 1 AND name NOT IN (SELECT value FROM json_each({1}))",
+                    table, System.Text.Json.JsonSerializer.Serialize(columns.Split(','))).ToListAsync();
+                await context.Database.ExecuteSqlRawAsync(
+                    $"INSERT INTO {table} ({string.Join(",", required.Append(columns))}) VALUES ({string.Join(",", required.Select(_ => "0").Append(values))})");
+            }
+
+            // Two users whose employee numbers are distinct, one equal to the other's current id.
+            await migrator.MigrateAsync("AddLocalPasswordCache");
+            await Insert("userinfo", "id,employeeid", "1,2");
+            await Insert("userinfo", "id,employeeid", "2,7");
+
+            // Reason, project and task type 1 have no server id; masters 2 have server id 1, and an
+            // activity and a timesheet entry still point at the masters 1.
+            await migrator.MigrateAsync("CleanupBootstrapSampleMasters");
+            foreach (var table in new[] { "reason", "project", "tasktypemaster" })
+            {
+                await Insert(table, "id,serverid", "1,NULL");
+                await Insert(table, "id,serverid", "2,1");
+            }
+            await Insert("useractivity", "id,reasonid", "1,1");
+            await Insert("timesheetentry", "id,projectid,tasktypeid", "1,1,1");
+
+            await migrator.MigrateAsync();
+
+            Assert.Equal([2L, 7L], await context.UserInfo.OrderBy(u => u.Id).Select(u => u.Id).ToListAsync());
+            // The masters with server id 1 now hold id 1; the references to the removed rows no
+            // longer point at them.
+            Assert.Equal(1, await context.Reason.Select(r => r.Id).SingleAsync());
+            Assert.Equal(0, await context.UserActivity.Select(a => a.ReasonId).SingleAsync());
+            Assert.Equal((0L, 0L), await context.TimesheetEntry.Select(e => ValueTuple.Create(e.ProjectId, e.TaskTypeId)).SingleAsync());
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public async Task LegacyDatabase_IsCopiedWhole_OrRetriedAtTheNextStart()
+    {
+        // The program's folder is a legacy location; the data folder is a fresh one.
+        var legacy = Path.Combine(AppContext.BaseDirectory, DatabasePathProvider.DatabaseFileName);
+        var dataHome = Directory.CreateTempSubdirectory("selmemex-legacy-").FullName;
+        var previousHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+        try
+        {
+            await File.WriteAllTextAsync(legacy, "database");
+            await File.WriteAllTextAsync(legacy + "-wal", "committed changes");
+            var target = Path.Combine(dataHome, "SelmeMex", DatabasePathProvider.DatabaseFileName);
+            // The log cannot be copied (a folder stands in its place), so nothing counts as copied.
+            Directory.CreateDirectory(target + "-wal");
+
+            Assert.Equal(target, DatabasePathProvider.GetDefaultDatabasePath());
+            Assert.False(File.Exists(target));
+
+            Directory.Delete(target + "-wal");
+            DatabasePathProvider.GetDefaultDatabasePath();
+            Assert.Equal("committed changes", await File.ReadAllTextAsync(target + "-wal"));
+            Assert.Equal("database", await File.ReadAllTextAsync(target));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", previousHome);
+            File.Delete(legacy);
+            File.Delete(legacy + "-wal");
+            Directory.Delete(dataHome, true);
         }
     }
 

@@ -22,15 +22,20 @@ namespace SelmeMex.Data.Migrations
         {
             // One-time cleanup of sample masters seeded offline.
             // Only the offline-seeded rows (ServerId IS NULL) are removed -- a
-            // master the server actually assigned (ServerId set) is never touched.
+            // master the server actually assigned (ServerId set) is never touched. References to a
+            // removed row are cleared to 0 first, so a later renumbering cannot hand its old id to
+            // another master.
+            migrationBuilder.Sql("UPDATE useractivity SET reasonid = 0 WHERE reasonid IN (SELECT id FROM reason WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM reason WHERE serverid IS NULL;");
             // The model declares no foreign key from timesheetentry.projectid to project, so
-            // deleting a project removes no timesheet rows. Any timesheet row that pointed at a
-            // deleted project keeps its projectid value unchanged.
+            // deleting a project removes no timesheet rows. A timesheet row that pointed at a
+            // deleted project is left with projectid 0, no project.
+            migrationBuilder.Sql("UPDATE timesheetentry SET projectid = 0 WHERE projectid IN (SELECT id FROM project WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM project WHERE serverid IS NULL;");
             // The same holds for timesheetentry.tasktypeid: it is a plain column with no declared
             // relationship, so nothing cascades. Each DELETE is its own statement; if one table
             // has no matching rows, it affects zero rows and the next one still runs.
+            migrationBuilder.Sql("UPDATE timesheetentry SET tasktypeid = 0 WHERE tasktypeid IN (SELECT id FROM tasktypemaster WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM tasktypemaster WHERE serverid IS NULL;");
         }
 

@@ -10,12 +10,14 @@ namespace SelmeMex.Data.Migrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // Rows with no server id have no server id to take on, so they are removed first.
+            // Rows with no server id have no server id to take on, so they are removed first. Their
+            // references are cleared to 0 beforehand, so the renumbering below cannot hand their old
+            // id to another reason.
+            migrationBuilder.Sql("UPDATE useractivity SET reasonid = 0 WHERE reasonid IN (SELECT id FROM reason WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM reason WHERE serverid IS NULL;");
             // References to duplicates must be moved to the lowest local id sharing their server
             // id before the duplicates are deleted. Otherwise those references would point at
-            // removed rows. References to rows deleted in the step above match no reason row and
-            // are left as they are.
+            // removed rows.
             migrationBuilder.Sql(
                 """
                 UPDATE useractivity
@@ -49,6 +51,7 @@ namespace SelmeMex.Data.Migrations
 
             // Projects go through the same steps as reasons: delete rows without a server id,
             // merge duplicates, re-point references, then renumber through negative ids.
+            migrationBuilder.Sql("UPDATE timesheetentry SET projectid = 0 WHERE projectid IN (SELECT id FROM project WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM project WHERE serverid IS NULL;");
             migrationBuilder.Sql(
                 """
@@ -73,6 +76,7 @@ namespace SelmeMex.Data.Migrations
 
             // Task types follow the same sequence, re-pointing timesheet entries through
             // tasktypeid.
+            migrationBuilder.Sql("UPDATE timesheetentry SET tasktypeid = 0 WHERE tasktypeid IN (SELECT id FROM tasktypemaster WHERE serverid IS NULL);");
             migrationBuilder.Sql("DELETE FROM tasktypemaster WHERE serverid IS NULL;");
             migrationBuilder.Sql(
                 """

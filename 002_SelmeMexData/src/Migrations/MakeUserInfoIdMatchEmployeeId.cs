@@ -29,10 +29,13 @@ namespace SelmeMex.Data.Migrations
                 oldType: "INTEGER")
                 .OldAnnotation("Sqlite:Autoincrement", true);
 
-            // This copies each row's employeeid into its primary key. Because id is the primary
-            // key, two rows with the same employeeid make this statement fail with a uniqueness
-            // error. With no rows in userinfo, the statement changes nothing and succeeds.
-            migrationBuilder.Sql("UPDATE userinfo SET id = employeeid;");
+            // This copies each row's employeeid into its primary key. SQLite checks the key row by
+            // row, so the copy goes through negative values, as the master data renumbering does:
+            // an employee number that equals another row's current id does not collide. Because id
+            // is the primary key, two rows with the same employeeid still fail with a uniqueness
+            // error. With no rows in userinfo, the statements change nothing and succeed.
+            migrationBuilder.Sql("UPDATE userinfo SET id = -employeeid WHERE employeeid <> id;");
+            migrationBuilder.Sql("UPDATE userinfo SET id = -id WHERE id < 0;");
         }
 
         /// <inheritdoc />
