@@ -4,6 +4,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using System.Threading.Tasks;
 using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -44,8 +45,10 @@ namespace SelmeMex.App
                 }
 
                 // Neither task is awaited, so framework initialization completes at once and both
-                // tasks run alongside it.
-                _ = StartupAsync();
+                // tasks run alongside it. A startup failure is rethrown on the UI thread, so it
+                // reaches the crash handler instead of leaving the app up with no window.
+                StartupAsync().ContinueWith(t => Dispatcher.UIThread.Post(() => t.GetAwaiter().GetResult()),
+                    TaskContinuationOptions.OnlyOnFaulted);
                 _ = ConfirmUpdateHealthyAsync();
             }
 

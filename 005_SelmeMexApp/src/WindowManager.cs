@@ -241,6 +241,10 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
                 }
                 windows.Add(win);
             }
+            // Focus the page after it renders so typing works. Attached before Show, which raises
+            // Opened.
+            if (main != null)
+                main.Opened += (_, _) => Dispatcher.UIThread.Post(() => main.FocusPage(), DispatcherPriority.Loaded);
             foreach (var win in windows)
             {
                 // A click on any backdrop, including one on a secondary screen, re-activates the
@@ -252,9 +256,6 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
             // the top blocks a second lock set until CloseTimesheetLock clears it.
             _timesheetLockWindows = windows;
             if (main != null) WindowActivator.BringToFront(main);
-            // Focus the page after it renders so typing works.
-            if (main != null)
-                main.Opened += (_, _) => Dispatcher.UIThread.Post(() => main.FocusPage(), DispatcherPriority.Loaded);
             // A save closes the lock only when the view model reports canClose. A partial save
             // leaves every screen covered.
             vm.Saved += canClose =>
@@ -323,13 +324,16 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
     {
         // Prefer the main window; otherwise read the screens through an invisible helper window.
         if (_mainWindow != null) return _mainWindow.Screens;
-        // This window is never shown and only reads the Screens collection. Its result can be
-        // empty, and the caller handles that case.
+        // This window is never shown and only reads the Screens collection; it is closed once read,
+        // so its native window is released. The result can be empty, and the caller handles that
+        // case.
         var fallback = new Window
         {
             Width = 1, Height = 1, ShowInTaskbar = false, Opacity = 0,
         };
-        return fallback.Screens;
+        var screens = fallback.Screens;
+        fallback.Close();
+        return screens;
     }
 
     public void ShowActivityLog()
