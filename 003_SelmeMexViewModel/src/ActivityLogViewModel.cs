@@ -86,6 +86,9 @@ public partial class ActivityLogViewModel : ViewModelBase
                 .ToListAsync()
                 .ConfigureAwait(true);
 
+            // A load overtaken by a date change leaves Entries to the load for the new date.
+            if (date != DateOnly.FromDateTime(SelectedDate.Date)) return;
+
             Entries.Clear();
             foreach (SelmeMex.Domain.Entities.UserActivity activity in rows)
             {

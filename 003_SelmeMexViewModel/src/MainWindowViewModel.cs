@@ -185,7 +185,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var tomorrow = today.AddDays(1);
 
         var dayEvents = await context.UserActivity
-            .Where(u => u.EmployeeId == _employeeId && u.StartTs >= today && u.StartTs < tomorrow && !(u.IsManuallyAdded && u.EditApprovalStatus == ApprovalStatus.Approved))
+            .Where(u => u.EmployeeId == _employeeId && u.StartTs >= today && u.StartTs < tomorrow && !(u.IsManuallyAdded && u.EditApprovalStatus != ApprovalStatus.Approved))
             .OrderBy(u => u.StartTs)
             .ToListAsync();
 

@@ -423,6 +423,8 @@ public partial class TimesheetsViewModel : ViewModelBase
         };
 
         TimesheetList.Add(row);
+        // A finished edit puts the form back as it was before the edit, as CancelEdit does.
+        if (_editingRow != null) IsFormEnabled = _wasFormEnabledBeforeEdit;
         _editingRow = null;
         IsEditingEntry = false;
         FormActionLabel = "+ Add";

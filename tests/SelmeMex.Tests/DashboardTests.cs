@@ -51,11 +51,24 @@ public sealed class DashboardTests
 
         await vm.RefreshAsync();
         Assert.False(vm.IsSyncHealthy);
+
+        // A manually added entry counts once it is approved, not while it waits for approval.
+        await using (var context = db.Open())
+        {
+            context.UserActivity.AddRange(
+                Activity(EventType.Active, today.AddHours(11), 60 * 60, approval: ApprovalStatus.Approved),
+                Activity(EventType.Away, today.AddHours(12), 60 * 60, approval: ApprovalStatus.Pending));
+            await context.SaveChangesAsync();
+        }
+
+        await vm.RefreshAsync();
+        Assert.Equal(("02:00", "00:15"), (vm.ActiveTime, vm.AwayTime));
     }
 
-    private static UserActivity Activity(EventType type, DateTime start, int seconds, long employeeId = 33) => new()
+    private static UserActivity Activity(EventType type, DateTime start, int seconds, long employeeId = 33, ApprovalStatus? approval = null) => new()
     {
         EmployeeId = employeeId, EventType = type, EventStatusType = EventStatusType.Completed, StartTs = start,
         EndTs = start.AddSeconds(seconds), EventSeconds = seconds, ActivityDate = DateOnly.FromDateTime(start),
+        IsManuallyAdded = approval != null, EditApprovalStatus = approval ?? ApprovalStatus.None,
     };
 }
