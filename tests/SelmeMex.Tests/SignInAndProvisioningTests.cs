@@ -94,10 +94,7 @@ public sealed class SignInAndProvisioningTests(StandInServer server) : IClassFix
         }
 
         // A server that answers the status lookup with 500 and a JSON error body.
-        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        port.Start();
-        var baseUrl = $"http://127.0.0.1:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
-        port.Stop();
+        var baseUrl = StandInServer.FreeLoopbackUrl();
         using var failing = new System.Net.HttpListener();
         failing.Prefixes.Add(baseUrl);
         failing.Start();

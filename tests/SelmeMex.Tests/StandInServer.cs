@@ -9,13 +9,19 @@ public sealed class StandInServer : IDisposable
 {
     private readonly Process _process;
 
-    public StandInServer()
+    /// <summary>A base address on a loopback port that is free at the time of the call.</summary>
+    public static string FreeLoopbackUrl()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        BaseUrl = $"http://127.0.0.1:{port}/";
+        return $"http://127.0.0.1:{port}/";
+    }
+
+    public StandInServer()
+    {
+        BaseUrl = FreeLoopbackUrl();
 
         // tests/SelmeMex.Tests/bin/<Configuration>/net10.0/ → the stand-in's output of the same configuration.
         var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
