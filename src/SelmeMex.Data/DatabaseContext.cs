@@ -66,8 +66,8 @@ public sealed class DatabaseContextFactory : IDesignTimeDbContextFactory<Databas
 {
     public DatabaseContext CreateDbContext(string[] args)
     {
-        var options = new DbContextOptionsBuilder<DatabaseContext>();
-        options.UseSqlite(DatabasePathProvider.GetDefaultConnectionString());
-        return new DatabaseContext(options.Options);
+        var optionsBuilder = new DbContextOptionsBuilder<DatabaseContext>();
+        optionsBuilder.UseSqlite(DatabasePathProvider.GetDefaultConnectionString());
+        return new DatabaseContext(optionsBuilder.Options);
     }
 }

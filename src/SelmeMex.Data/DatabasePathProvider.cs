@@ -93,8 +93,6 @@ public static class DatabasePathProvider
 
         try
         {
-            // Only when the moving target has no DB yet — never overwrite data already
-            // written to the data folder.
             var fromFile = Path.Combine(installRoot, DatabaseFileName);
             var toFile = Path.Combine(dataDir, DatabaseFileName);
             // Moves only when the target has no database, so data already in the data folder is
@@ -214,14 +212,12 @@ public static class DatabasePathProvider
 
     static string GetWindowsDirectory()
     {
-        // An uninstalled build keeps its data beside the executable.
         var isVelopackInstall = GetVelopackRootDirectory() != null;
 
         // Not installed (e.g. run from bin/) — keep the data beside the application.
         if (!isVelopackInstall)
             return AppContext.BaseDirectory;
 
-        // This name differs from the one in the class summary; the code uses this one.
         var dir = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             "SelmeMexData");
