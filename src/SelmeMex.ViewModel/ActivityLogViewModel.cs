@@ -174,7 +174,7 @@ public partial class ActivityLogViewModel : ViewModelBase
             entity.PendingEndTs = row.Date.ToDateTime(TimeOnly.FromTimeSpan(end));
             entity.Remarks = remarks;
             entity.Reason = remarks;
-            entity.ReasonId = 99;
+            entity.ReasonId = (int)ReasonType.Others;
             entity.EditApprovalStatus = ApprovalStatus.Pending;
             entity.PopulateMetaData("System", StatusType.Edited);
             entity.StatusType = StatusType.Edited;
@@ -231,7 +231,7 @@ public partial class ActivityLogViewModel : ViewModelBase
                 ActivityDate = date,
                 Remarks = remarks,
                 Reason = remarks,
-                ReasonId = 99,
+                ReasonId = (int)ReasonType.Others,
                 EditApprovalStatus = ApprovalStatus.Pending,
                 PendingStartTs = startTs,
                 PendingEndTs = endTs,

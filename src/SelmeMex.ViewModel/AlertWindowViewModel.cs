@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace SelmeMex.ViewModel;
 
-[SuppressMessage("Design", "CA1031:Do not catch general exception types", Justification = "UI achievement.")]
+[SuppressMessage("Design", "CA1031:Do not catch general exception types", Justification = "UI implementation.")]
 public sealed class AlertWindowViewModel : ViewModelBase
 {
     /// <summary>

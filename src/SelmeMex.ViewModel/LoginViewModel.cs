@@ -153,21 +153,21 @@ public partial class LoginViewModel : ViewModelBase
     {
         // Windows reports .NET's Id as a Windows zone id (Australia/Melbourne reports "AUS Eastern Standard Time" in TimeZoneInfo.Local.Id).
         // The api's timeZoneId must be the IANA name. We convert the Windows id to the IANA version.
-        var id = TimeZoneInfo.Local;
+        var zone = TimeZoneInfo.Local;
 
-        if (id.HasIanaId)
+        if (zone.HasIanaId)
         {
             // Already an IANA name on this platform, so no conversion is needed.
-            return id.Id;
+            return zone.Id;
         }
 
         // Handles a Windows-style id. A false result falls through to the raw id below.
-        if (TimeZoneInfo.TryConvertWindowsIdToIanaId(id.Id, out var converted))
+        if (TimeZoneInfo.TryConvertWindowsIdToIanaId(zone.Id, out var converted))
         {
             return converted;
         }
 
         // Last resort: return the local id unchanged.
-        return id.Id;
+        return zone.Id;
     }
 }

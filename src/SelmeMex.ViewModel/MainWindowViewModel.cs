@@ -246,7 +246,7 @@ public partial class MainWindowViewModel : ViewModelBase
             .Take(5)
             .ToList();
 
-        var maxSeconds = totals.Sum(a => a.Seconds);
+        var totalSeconds = totals.Sum(a => a.Seconds);
 
         // Lists are cleared and rebuilt on every refresh.
         TopApps.Clear();
@@ -258,7 +258,7 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 AppName = app.AppName,
                 DurationLabel = $"{(int)duration.TotalHours:D2}:{duration.Minutes:D2}",
-                SharePercent = maxSeconds > 0 ? (app.Seconds / maxSeconds) * 100.0 : 0
+                SharePercent = totalSeconds > 0 ? (app.Seconds / totalSeconds) * 100.0 : 0
             });
         }
     }

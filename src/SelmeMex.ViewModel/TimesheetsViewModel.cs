@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.EntityFrameworkCore;
+using SelmeMex.Common.Enums;
 using SelmeMex.Data;
 using SelmeMex.Domain.Entities;
 using SelmeMex.Service;
@@ -24,9 +25,9 @@ public partial class TimesheetsViewModel : ViewModelBase
     // Every saved leave is submitted directly as 16, 21 or 22.
     private static readonly Dictionary<string, long> LeaveTaskTypeIds = new()
     {
-        ["Full"] = 16,
-        ["First Half"] = 21,
-        ["Second Half"] = 22
+        ["Full"] = (long)TaskType.FullDay,
+        ["First Half"] = (long)TaskType.FirstHalf,
+        ["Second Half"] = (long)TaskType.SecondHalf
     };
 
     /// <summary>
@@ -340,9 +341,9 @@ public partial class TimesheetsViewModel : ViewModelBase
             });
         }
 
-        foreach (var staged1 in staged)
+        foreach (var stagedRow in staged)
         {
-            TimesheetList.Add(staged1);
+            TimesheetList.Add(stagedRow);
         }
 
         // Adding is only allowed on a day with no stored entries, or while an entry is being
@@ -365,15 +366,15 @@ public partial class TimesheetsViewModel : ViewModelBase
         }
 
         IsHoursEnabled = false;
-        (string, string) h = SelectedLeaveType switch
+        (string, string) leaveHours = SelectedLeaveType switch
         {
             "First Half" or "Second Half" => ("04", "00"),
             _ => ("08", "00")
         };
         // Assigned without the reset flag, so OnHoursHHChanged recomputes Hours, e.g. "04" and
         // "00" give 4.
-        HoursHH = h.Item1;
-        HoursMM = h.Item2;
+        HoursHH = leaveHours.Item1;
+        HoursMM = leaveHours.Item2;
     }
 
     private void UpdateHoursFromHhMm()
