@@ -114,7 +114,7 @@ public sealed class ActivityRestoreService(
             var row = NewRow(employeeId, today, eventType, session.StartTs, session.EndTs.Value, session.RefId);
             // A non-positive server duration falls back to the span length computed in NewRow.
             row.EventSeconds = session.EventSeconds > 0 ? session.EventSeconds : row.EventSeconds;
-            row.ReasonId = (int)session.ReasonType.GetValueOrDefault();
+            row.ReasonId = session.ReasonType.GetValueOrDefault();
             row.Reason = session.Reason;
 
             context.UserActivity.Add(row);

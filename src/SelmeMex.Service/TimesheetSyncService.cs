@@ -124,15 +124,15 @@ public sealed class TimesheetSyncService
 
             foreach (var group in pushed.GroupBy(e => e.EntryDate))
             {
-                var r = await PushAsync(context, employeeId, group.Key, group.ToList(), ct);
+                var dateResult = await PushAsync(context, employeeId, group.Key, group.ToList(), ct);
 
                 // Relies on the declaration order of TimesheetSaveStatus: a status that compares
                 // greater than the current one replaces the whole result, including its message,
                 // so the worst date's outcome wins.
-                if (r.Status > result.Status)
-                    result = r;
-                else if (result.Status == TimesheetSaveStatus.Synced && r.Pending is not null)
-                    result = result with { Pending = r.Pending };
+                if (dateResult.Status > result.Status)
+                    result = dateResult;
+                else if (result.Status == TimesheetSaveStatus.Synced && dateResult.Pending is not null)
+                    result = result with { Pending = dateResult.Pending };
             }
 
             return result;
@@ -194,7 +194,7 @@ public sealed class TimesheetSyncService
         {
             await using var context = await _dbFactory.CreateDbContextAsync(ct);
 
-            var pendingDates = await context.TimesheetEntry
+            var pendingRows = await context.TimesheetEntry
                 .Where(t => t.EmployeeId == employeeId && t.SyncedTs == null && t.SyncError == null)
                 .ToListAsync(ct);
 
@@ -206,16 +206,16 @@ public sealed class TimesheetSyncService
             for (var i = 0; i < PullWindowDays; i++)
                 datesToPull.Add(today.AddDays(-i));
 
-            foreach (var group in pendingDates.GroupBy(e => e.EntryDate))
+            foreach (var group in pendingRows.GroupBy(e => e.EntryDate))
             {
-                var r = await PushAsync(context, employeeId, group.Key, group.ToList(), ct);
+                var dateResult = await PushAsync(context, employeeId, group.Key, group.ToList(), ct);
 
-                // Only Unreachable stops the pass. A Rejected date has its rows marked with
+                // Only SavedOffline stops the pass. A Rejected date has its rows marked with
                 // SyncError, so moving on to the next date is harmless.
-                if (r.Status == TimesheetSaveStatus.SavedOffline)
+                if (dateResult.Status == TimesheetSaveStatus.SavedOffline)
                     return;
 
-                // A date reached here was pushed and not Unreachable. On Ok it was already pulled
+                // A date reached here was pushed and not SavedOffline. On Synced it was already pulled
                 // back inside PushAsync; on Rejected it is not pulled in this pass.
                 datesToPull.Remove(group.Key);
             }
@@ -322,7 +322,7 @@ public sealed class TimesheetSyncService
         catch (Exception ex)
         {
             // A failed pull-back still counts as a successful push: rows keep their SyncedTs and
-            // the result is Ok.
+            // the result is Synced.
             _logger.LogWarning(ex, "Timesheet pull-back for {Date} failed after a successful push", date);
         }
 
@@ -361,13 +361,13 @@ public sealed class TimesheetSyncService
         // Rows that already hold a ServerId were updates and need no matching.
         foreach (var row in pushed.Where(r => r.ServerId is null))
         {
-            var s = serverRows.FirstOrDefault(s =>
+            var match = serverRows.FirstOrDefault(s =>
                 !claimed.Contains(s.Id) && SameContent(row, s));
 
-            if (s is not null)
+            if (match is not null)
             {
-                row.ServerId = s.Id;
-                claimed.Add(s.Id);
+                row.ServerId = match.Id;
+                claimed.Add(match.Id);
             }
         }
     }
@@ -413,8 +413,8 @@ public sealed class TimesheetSyncService
         // Rows the server no longer returns were removed on the server (or merged away) — typically after
         // being cleared in a browser or on the desktop. Locally-added rows that were never synced
         // (SyncedTs == null) stay put so a pull can't discard offline edits before they're pushed.
-        foreach (var local_ in local.Where(l => l.SyncedTs is not null && (l.ServerId is null || !serverIds.Contains(l.ServerId.Value))))
-            context.TimesheetEntry.Remove(local_);
+        foreach (var stale in local.Where(l => l.SyncedTs is not null && (l.ServerId is null || !serverIds.Contains(l.ServerId.Value))))
+            context.TimesheetEntry.Remove(stale);
 
         // One timestamp for every row touched by this pull.
         var pullTs = DateTime.Now;
