@@ -434,7 +434,7 @@ public sealed class WindowManager : IIdlePromptService, IPopupTestService, IAdmi
 
     // Opens the centered browser popup, pointing it at the given (allow-listed) URL.
     // When null a new window opens the default page and an open one keeps its current page.
-    private void OpenWebViewWindow(Uri? url = null, int sizePercent = 80)
+    private void OpenWebViewWindow(Uri? url = null, int sizePercent = WebViewWindow.DefaultSizePercent)
     {
         if (_webViewWindow == null)
         {

@@ -6,7 +6,7 @@ using Avalonia.Media;
 namespace SelmeMex.App.Converters;
 
 /// <summary>
-/// Builds the geometry for one productivity donut slice from three values: total percent, progressive percent and worked percent.
+/// Builds the geometry for one productivity donut slice from three values: active percent, idle percent and away percent.
 /// </summary>
 public sealed partial class ProductivityRingSegmentConverter : IMultiValueConverter
 {
@@ -23,28 +23,28 @@ public sealed partial class ProductivityRingSegmentConverter : IMultiValueConver
             return null;
         }
 
-        var total = ToPercent(values[0]);
-        var progressive = ToPercent(values[1]);
-        var worked = ToPercent(values[2]);
+        var active = ToPercent(values[0]);
+        var idle = ToPercent(values[1]);
+        var away = ToPercent(values[2]);
 
         var segment = parameter is string text && int.TryParse(text, out var parsed)
             ? parsed
             : 0;
 
-        // Each slice starts where the ones before it end: segment 2 starts at total plus
-        // progressive.
+        // Each slice starts where the ones before it end: segment 2 starts at active plus
+        // idle.
         var start = segment switch
         {
-            1 => total,
-            2 => total + progressive,
+            1 => active,
+            2 => active + idle,
             _ => 0,
         };
 
         var sweep = segment switch
         {
-            0 => total,
-            1 => progressive,
-            _ => worked,
+            0 => active,
+            1 => idle,
+            _ => away,
         };
 
         return BuildSlice(start, sweep);
@@ -53,12 +53,12 @@ public sealed partial class ProductivityRingSegmentConverter : IMultiValueConver
     private static double ToPercent(object? value)
     {
         // Anything other than a double counts as 0%.
-        if (value is not double returned)
+        if (value is not double percent)
         {
             return 0;
         }
 
-        return Math.Clamp(returned, 0, 100);
+        return Math.Clamp(percent, 0, 100);
     }
 
     private static Geometry? BuildSlice(double startPercent, double sweepPercent)

@@ -26,8 +26,8 @@ public partial class MainWindow : Window
         };
         _refreshTimer.Tick += async (_, _) =>
         {
-            if (DataContext is MainWindowViewModel db)
-                await db.RefreshAsync();
+            if (DataContext is MainWindowViewModel vm)
+                await vm.RefreshAsync();
         };
         _refreshTimer.Start();
 
@@ -49,8 +49,8 @@ public partial class MainWindow : Window
     {
         Dispatcher.UIThread.Post(async () =>
         {
-            if (DataContext is MainWindowViewModel db)
-                await db.RefreshAsync();
+            if (DataContext is MainWindowViewModel vm)
+                await vm.RefreshAsync();
         });
     }
 
